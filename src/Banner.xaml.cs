@@ -58,6 +58,17 @@ namespace GarlaZa
         private BannerShowLogic _bannerShowLogic;
         private bool _alreadyLoaded;
 
+        public Banner()
+        {
+            InitializeComponent();
+            _bannerShowLogic = new BannerShowLogic();
+            _bannerShowLogic.UpdateContent += UpdateContent;
+            InstallationLogic.Done += OnOtherAppInstalledChanged;
+            Loaded += Banner_Loaded;
+            Tapped += BannerUserControl_Tap;
+            visibleAreaChecker.Tapped += visibleAreaChecker_Tap;
+        }
+
 
         private void OnAppStart()
         {
