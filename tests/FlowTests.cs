@@ -1,9 +1,12 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net.Http;
+using System.Reflection;
 using GarlaZa.Business;
 using GarlaZa.Data;
 using Windows.ApplicationModel.Store;
+using Windows.Security.ExchangeActiveSyncProvisioning;
 using Windows.UI;
 using Windows.UI.StartScreen;
 using Windows.UI.Xaml;
@@ -206,8 +209,7 @@ namespace GarlaZa.Tests
         public void TheBannerCornersAskToRemoveTheAdAndOpenTheInfoPage()
         {
             Detach();
-            var banner = new Banner { AdId = "1", Height = 80, VerticalAlignment = VerticalAlignment.Bottom };
-            Show(banner);
+            var banner = ShowBanner();
             var text1 = (TextBlock)banner.FindName("tbText1");
             Until(() => text1.Text == "Plant Doctor");
 
@@ -221,24 +223,35 @@ namespace GarlaZa.Tests
 
             banner.DisableForever();
             Assert.Equal(Visibility.Collapsed, banner.Visibility);
-            Assert.True(AdSettings.Load().AlreadyBought);
+            Assert.True(AdSettings.Instance.AlreadyBought);
         }
 
         [Fact]
         public void ACoveredBannerWarnsAndStops()
         {
             Detach();
-            var banner = new Banner { AdId = "1", Height = 80, VerticalAlignment = VerticalAlignment.Bottom };
-            var layoutRoot = new Grid();
-            layoutRoot.Children.Add(banner);
-            layoutRoot.Children.Add(new Border { Background = new SolidColorBrush(Color.FromArgb(255, 0, 0, 0)), Height = 40, VerticalAlignment = VerticalAlignment.Bottom });
-            Show(layoutRoot);
+            var banner = ShowBanner(new Border { Background = new SolidColorBrush(Color.FromArgb(255, 0, 0, 0)), Height = 40, VerticalAlignment = VerticalAlignment.Bottom });
             var text1 = (TextBlock)banner.FindName("tbText1");
 
             Until(() => text1.Text == "Banner is not totally visible");
             Settle();
 
             Assert.Equal("Banner is not totally visible", text1.Text);
+        }
+
+        [Fact]
+        public void TheBannerHidesOnceAnotherAppOfTheAccountIsOnTheDevice()
+        {
+            Detach();
+            new HttpClient().GetStringAsync(ServerUrl + "v3.0/Ad_Install.aspx?adid=2&deviceid=" + new EasClientDeviceInformation().Id).Wait();
+            typeof(InstallationLogic).GetField("_alreadyRun", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+
+            var banner = ShowBanner();
+
+            Until(() => banner.Visibility == Visibility.Collapsed);
+            Until(() => AdInstallLogic.WasFinished);
+            Assert.Equal(1, InstallationLogic.Result);
+            Assert.True(AdSettings.Instance.OtherAppInstalled);
         }
 
         [Fact]

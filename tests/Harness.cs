@@ -137,6 +137,20 @@ namespace GarlaZa.Tests
             return frame;
         }
 
+        /// <summary>
+        /// A banner along the bottom of the window, 80 high, as the example places it.
+        /// </summary>
+        protected static Banner ShowBanner(UIElement cover = null)
+        {
+            var banner = new Banner { AdId = "1", Height = 80, VerticalAlignment = VerticalAlignment.Bottom };
+            var layoutRoot = new Grid();
+            layoutRoot.Children.Add(banner);
+            if (cover != null)
+                layoutRoot.Children.Add(cover);
+            Show(layoutRoot);
+            return banner;
+        }
+
         protected static AppToPromo App(long id, string guid)
         {
             return new AppToPromo { Id = id, Title = "App " + id, AppGuid = guid, AppCategoryTitle = "", Keywords = "", MessageBoxCaption = "Try app " + id, MessageBoxBody = "Open app " + id + "?" };

@@ -24,7 +24,7 @@ namespace GarlaZa.Tests
 
             Root.OnAppStart(layoutRoot, 1);
 
-            Until(() => AdSettings.Instance.Installed);
+            Until(() => AdSettings.Load().Installed);
             var stored = AdSettings.Load();
             Assert.Equal("Pocket Garden Planner", stored.Ad.Title);
             Assert.Equal(new long[] { 2, 3, 4 }, stored.BannerAppsToPromo.Select(a => a.Id));
@@ -56,8 +56,7 @@ namespace GarlaZa.Tests
         public void TheBannerRotatesTheServersAdsAndATapOpensThePromotedApp()
         {
             Detach();
-            var banner = new Banner { AdId = "1", Height = 80, VerticalAlignment = VerticalAlignment.Bottom };
-            Show(banner);
+            var banner = ShowBanner();
             var text1 = (TextBlock)banner.FindName("tbText1");
 
             Until(() => text1.Text == "Plant Doctor");

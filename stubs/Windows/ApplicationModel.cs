@@ -89,13 +89,12 @@ namespace Windows.ApplicationModel.Store
 
         public ProductLicense this[string productId]
         {
-            get { return _licenses.GetOrAdd(productId, id => new ProductLicense { ProductId = id }); }
+            get { return _licenses.GetOrAdd(productId, id => new ProductLicense()); }
         }
     }
 
     public sealed class ProductLicense
     {
-        public string ProductId { get; internal set; }
         public bool IsActive { get; internal set; }
     }
 
