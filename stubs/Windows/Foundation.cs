@@ -83,7 +83,9 @@ namespace Windows.Foundation
     {
         public Rect(double x, double y, double width, double height) : this()
         {
-            X = x; Y = y; Width = Math.Max(0, width); Height = Math.Max(0, height);
+            if (width < 0 || height < 0)
+                throw new ArgumentException("Non-negative number required.");
+            X = x; Y = y; Width = width; Height = height;
         }
         public double X { get; set; }
         public double Y { get; set; }

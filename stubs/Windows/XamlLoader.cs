@@ -32,11 +32,11 @@ namespace Windows.UI.Xaml
             {
                 var name = attribute.Name.LocalName;
                 var value = attribute.Value;
+                if (value.StartsWith("{"))
+                    continue;
                 var dot = name.IndexOf('.');
                 var evt = element.GetType().GetEvent(name);
                 var property = element.GetType().GetProperty(name);
-                if (value.StartsWith("{"))
-                    continue;
                 if (dot > 0)
                 {
                     var dp = (DependencyProperty)ElementTypes[name.Substring(0, dot)].GetField(name.Substring(dot + 1) + "Property").GetValue(null);
