@@ -113,6 +113,12 @@ namespace Windows.UI.Core
                         Console.WriteLine("[input] no element: " + line);
                         return;
                     }
+                    for (FrameworkElement element = target; element != null; element = element.ParentElement)
+                        if (element.Visibility == Visibility.Collapsed)
+                        {
+                            Console.WriteLine("[input] collapsed: " + line);
+                            return;
+                        }
                     var box = target.Box;
                     var point = new Point(box.X + double.Parse(words[2], CultureInfo.InvariantCulture), box.Y + double.Parse(words[3], CultureInfo.InvariantCulture));
                     if (words[0] == "tap")
