@@ -87,12 +87,13 @@ namespace GarlaZa.Common
 
         /// <summary>
         /// Climbs from the covering element while its parent still lies above the target, returning
-        /// the highest covering ancestor.
+        /// the highest covering ancestor; the climb ends at the visual root.
         /// </summary>
         private static FrameworkElement GetRootCoveringElement(Frame frame, Page page, FrameworkElement target,
             DependencyObject culpritElement)
         {
-            while (IsElementOnTop(frame, page, target, (FrameworkElement)VisualTreeHelper.GetParent(culpritElement)))
+            while (VisualTreeHelper.GetParent(culpritElement) != null &&
+                   IsElementOnTop(frame, page, target, (FrameworkElement)VisualTreeHelper.GetParent(culpritElement)))
             {
                 culpritElement = VisualTreeHelper.GetParent(culpritElement);
             }

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Windows.Foundation;
 using Windows.UI.Xaml;
+using Windows.UI.Xaml.Controls;
 
 namespace Windows.UI
 {
@@ -81,7 +82,8 @@ namespace Windows.UI.Xaml.Media
 
         /// <summary>
         /// The visible, hit-testable elements of subtree that meet the rectangle, topmost first:
-        /// later siblings over earlier ones, children over their parents.
+        /// later siblings over earlier ones, children over their parents. As in Windows, a panel,
+        /// border or user control without a Background is not hit itself, but its children are.
         /// </summary>
         public static IEnumerable<UIElement> FindElementsInHostCoordinates(Rect intersectingRect, UIElement subtree)
         {
@@ -95,10 +97,17 @@ namespace Windows.UI.Xaml.Media
         {
             if (element.Visibility == Visibility.Collapsed || !element.IsHitTestVisible)
                 return;
-            if (element.Box.Overlaps(rect))
+            if (element.Box.Overlaps(rect) && Painted(element))
                 hits.Add(element);
             foreach (var child in element.VisualChildren)
                 Collect(child, rect, hits);
+        }
+
+        private static bool Painted(UIElement element)
+        {
+            return element is Panel ? ((Panel)element).Background != null
+                : element is Border ? ((Border)element).Background != null
+                : !(element is UserControl) || ((UserControl)element).Background != null;
         }
     }
 }
