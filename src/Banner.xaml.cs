@@ -192,7 +192,7 @@ namespace GarlaZa
                 var lineCount = 2;
                 if (cx > cy * 10)
                 {
-                    spText.Orientation = Orientation.Vertical;
+                    spText.Orientation = Orientation.Horizontal;
                     // Wide strip: both lines share one row. Example: cx=600, cy=50, "Banner is"
                     // (len 10) and "working fine" (len 13) give min(600/23*2, 50)*0.8 = 40.
                     var fontSize = Math.Min(cx / (len1 + len2) * lineCount, cy) * 0.8;
@@ -202,7 +202,7 @@ namespace GarlaZa
                 }
                 else if (cx > cy)
                 {
-                    spText.Orientation = Orientation.Horizontal;
+                    spText.Orientation = Orientation.Vertical;
                     // Each line gets at most half the height. Example: cx=300, cy=100, len1=10
                     // gives min(60, 50)*0.8 = 40, and len2=13 gives min(46.2, 50)*0.8 = 36.9. Both
                     // lines use the smaller size, 36.9, so they match.
@@ -214,7 +214,7 @@ namespace GarlaZa
                 }
                 else
                 {
-                    spText.Orientation = Orientation.Horizontal;
+                    spText.Orientation = Orientation.Vertical;
                     var dx1 = Math.Min(cx / len1 * lineCount, cy / 2) * 0.8;
                     var dx2 = Math.Min(cx / len2 * lineCount, cy / 2) * 0.8;
                     tbText1.FontSize = Math.Min(dx1, dx2);

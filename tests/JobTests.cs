@@ -60,6 +60,7 @@ namespace GarlaZa.Tests
             var text1 = (TextBlock)banner.FindName("tbText1");
 
             Until(() => text1.Text == "Plant Doctor");
+            Assert.Equal(Orientation.Horizontal, ((StackPanel)banner.FindName("spText")).Orientation);
             Until(() => text1.Text == "Star Runner");
             UntilPrinted("[server] /v3.0/Ad_BannerShowed.aspx");
             Input("tap visibleAreaChecker 600 40");
