@@ -113,10 +113,10 @@ namespace GarlaZa
             AdSettings.Instance.RateReminderIsAlreadyClicked = true;
             AdSettings.Save();
 
-            // Only taps beyond 82% of the width count as a top rating and open the store review.
-            // For example, on an 800-wide bar that means X > 656. Lower ratings reveal the
+            // Only taps beyond 80% of the width, the five-star rating, open the store review.
+            // For example, on an 800-wide bar that means X > 640. Lower ratings reveal the
             // feedback box and the Send button.
-            if (pos.X > canGray.ActualWidth * 0.82)
+            if (pos.X > canGray.ActualWidth * 0.8)
             {
                 ShareLogic.ShowReviewTask();
                 if (this.Frame.CanGoBack)
