@@ -103,10 +103,9 @@ namespace GarlaZa
                     InstallationLogic.OtherAppInstalledCount();
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 // Every exception is swallowed so that ad failures never break app start.
-                var message = e.Message;
             }
         }
 

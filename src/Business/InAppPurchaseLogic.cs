@@ -162,7 +162,7 @@ namespace GarlaZa.Business {
                 CoreDispatcherPriority.Normal,
                 async () => {
                     try {
-                        IUICommand command = await msgDialog.ShowAsync();
+                        await msgDialog.ShowAsync();
                     }
                     catch (Exception) {
                         if (handler != null) {

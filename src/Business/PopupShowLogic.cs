@@ -177,14 +177,9 @@ namespace GarlaZa.Business
                     // Opening the app is reported as a click before ShareLogic runs.
                     ShareLogic.Show(appToPromo.Id.ToString(), appToPromo.Title, appToPromo.AppGuid, appToPromo.Url, appToPromo.PhoneNumber, appToPromo.MakeCall);
                 }
-
-// ReSharper disable once RedundantAssignment
-                appToPromo = null;
-
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                var c = ex.Message;
             }
         }
     }

@@ -69,9 +69,8 @@ namespace GarlaZa.Common
                         {
                             return !IsElementOnTop(frame, page, visibilityCheckMarker, out culpritElement, isTest);
                         }
-                        catch (Exception e)
+                        catch (Exception)
                         {
-                            var ex = e.HelpLink;
                             return false;
                         }
                     }

@@ -73,7 +73,7 @@ namespace GarlaZa.Common
         /// <summary>
         /// Goes through TryAdd, so a repeated key keeps its first value instead of throwing.
         /// </summary>
-        public new void Add(TKey key, TValue value)
+        public void Add(TKey key, TValue value)
         {
             TryAdd(key, value);
         }

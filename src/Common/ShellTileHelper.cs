@@ -20,8 +20,8 @@ namespace GarlaZa.Common
                 if (tile != null)
                     await tile.RequestDeleteAsync();
             }
-            catch (InvalidOperationException e) { }
-            catch (Exception ex) { }
+            catch (InvalidOperationException) { }
+            catch (Exception) { }
         }
 
         /// <summary>
@@ -43,10 +43,10 @@ namespace GarlaZa.Common
 
 				// Returns false when the user declines the pin prompt; async void means callers
 				// cannot await or see failures.
-				bool isPinned = await tile.RequestCreateAsync();
+				await tile.RequestCreateAsync();
 			}
-            catch (InvalidOperationException e) { }
-            catch (Exception ex) { }
+            catch (InvalidOperationException) { }
+            catch (Exception) { }
         }
     }
 }
