@@ -156,7 +156,7 @@ namespace GarlaZa.Business
 
             // The list sections split on CR and LF with empties removed, so CRLF, LF or blank
             // lines all give one entry per non-empty row.
-            AdSettings.Instance.BannerAppsToPromo = ParseBannerAppToPromo((csvLines[1].Split(new[] { "\n", "\r" }, StringSplitOptions.RemoveEmptyEntries).ToArray()));
+            AdSettings.Instance.BannerAppsToPromo = ParseBannerAppToPromo(csvLines[1].Split(new[] { "\n", "\r" }, StringSplitOptions.RemoveEmptyEntries));
             var csvPopup1Lines = csvLines[2].Split(new[] { "\n", "\r" }, StringSplitOptions.RemoveEmptyEntries);
             var csvPopup2Lines = csvLines[3].Split(new[] { "\n", "\r" }, StringSplitOptions.RemoveEmptyEntries);
             var csvPopup3Lines = csvLines[4].Split(new[] { "\n", "\r" }, StringSplitOptions.RemoveEmptyEntries);
@@ -164,7 +164,7 @@ namespace GarlaZa.Business
             AdSettings.Instance.PopupAppsToPromo[PopupEnum.OnRunTime] = ParsePopupAppToPromo(csvPopup2Lines);
             AdSettings.Instance.PopupAppsToPromo[PopupEnum.OnClose] = ParsePopupAppToPromo(csvPopup3Lines);
 
-            AdSettings.Instance.TileAppsToPromo = ParseTileAppToPromo((csvLines[5].Split(new[] { "\n", "\r" }, StringSplitOptions.RemoveEmptyEntries).ToArray()));
+            AdSettings.Instance.TileAppsToPromo = ParseTileAppToPromo(csvLines[5].Split(new[] { "\n", "\r" }, StringSplitOptions.RemoveEmptyEntries));
 
             // Installed and the save are reached only after every field parsed; a failure before
             // this leaves the saved settings from the previous run on disk.

@@ -18,9 +18,8 @@ namespace GarlaZa.Business
     {
       _nullApp = new AppToPromo {Text1 = "This is last banner :-)", Text2 = "", Text3 = "This is last", Text4 = "banner :-)" };
 
-      var appType = "";
       _infoUri = new Uri(DeviceHelper.IsWindowsPhone() ? "http://promoapps.example/info.aspx?video=WP_Banner" : "http://promoapps.example/info.aspx?video=Win_Banner");
-      appType = DeviceHelper.IsWindowsPhone() ? "Windows Phone" : "Windows";
+      var appType = DeviceHelper.IsWindowsPhone() ? "Windows Phone" : "Windows";
       _selfPromoApp = new AppToPromo { Text1 = string.Format("Are you {0} developer?", appType), Text2 = "Tap to promote your apps for free", Text3 = "Here is a simple way to make your", Text4 = string.Format("{0} apps much more popular.", appType) };
     }
     #endregion // Constructor

@@ -47,8 +47,7 @@ namespace GarlaZa.Business
                 {
                     // This path is taken when the draw is below SelfPromotionChance percent of a
                     // million. For example, 5 gives 50000, which is a 5% chance.
-                    var os = "";
-                    os = DeviceHelper.IsWindowsPhone() ? "Windows Phone" : "Windows";
+                    var os = DeviceHelper.IsWindowsPhone() ? "Windows Phone" : "Windows";
                     var result = await System.Windows.MessageBox.ShowAsync(
                             string.Format("Here is a simple way to make your {0} apps much more popular.", os), string.Format("Are you {0} developer?", os),
                            System.Windows.MessageBoxButton.OKCancel);

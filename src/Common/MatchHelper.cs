@@ -35,7 +35,7 @@ namespace GarlaZa.Common
                 {
                     // Twice the shared words over the total word count. "red car" vs "car game"
                     // gives 2*1/4 = 0.5, times 0.5 = 0.25.
-                    p.Match = (((double)(titleMatchCount + titleMatchCount) / ((double)(currentTitleArray.Count + titleArray.Count)))) * 0.5;
+                    p.Match = (double)(titleMatchCount + titleMatchCount) / (currentTitleArray.Count + titleArray.Count) * 0.5;
                 }
                 else
                 {
@@ -47,7 +47,7 @@ namespace GarlaZa.Common
                 var keywordMatchCount = ad.KeywordsArray.Intersect(p.KeywordsArray).Count();
                 if ((ad.KeywordsArray.Count + p.KeywordsArray.Count) > 0)
                 {
-                    p.Match += ((double)(keywordMatchCount + keywordMatchCount) / (double)(ad.KeywordsArray.Count + p.KeywordsArray.Count)) * 0.4;
+                    p.Match += (double)(keywordMatchCount + keywordMatchCount) / (ad.KeywordsArray.Count + p.KeywordsArray.Count) * 0.4;
                 }
             }
 
