@@ -234,19 +234,19 @@ namespace GarlaZa
                 {
                     SetTexts(_bannerShowLogic.Texts[0], _bannerShowLogic.Texts[1]);
                     imgImage.Source = (string.IsNullOrEmpty(_bannerShowLogic.ImageUrl) ? null : new Windows.UI.Xaml.Media.Imaging.BitmapImage(new Uri(_bannerShowLogic.ImageUrl)));
-                    if (_bannerShowLogic.ImagePosition == 0)
+                    if (_bannerShowLogic.ImagePosition == (int)ImagePositionEnum.Center)
                     {
                         brdImage.HorizontalAlignment = HorizontalAlignment.Center;
                         brdText.Padding = new Thickness(0, 0, 0, 0);
                     }
-                    if (_bannerShowLogic.ImagePosition == 1)
+                    if (_bannerShowLogic.ImagePosition == (int)ImagePositionEnum.Left)
                     {
                         brdImage.HorizontalAlignment = HorizontalAlignment.Left;
                         // 80 pixels of padding keeps the text clear of an image docked on the
                         // left; the right-docked case below mirrors this.
                         brdText.Padding = new Thickness(80, 0, 0, 0);
                     }
-                    if (_bannerShowLogic.ImagePosition == 2)
+                    if (_bannerShowLogic.ImagePosition == (int)ImagePositionEnum.Right)
                     {
                         brdImage.HorizontalAlignment = HorizontalAlignment.Right;
                         brdText.Padding = new Thickness(0, 0, 80, 0);
