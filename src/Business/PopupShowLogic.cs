@@ -123,10 +123,10 @@ namespace GarlaZa.Business
                 // that case the app opens without asking.
                 if (!string.IsNullOrEmpty(appToPromo.MessageBoxCaption) || string.IsNullOrEmpty(appToPromo.MessageBoxBody))
                 {
-                    var messagBody = SpinHelper.Apply(appToPromo.MessageBoxBody);
+                    var messageBody = SpinHelper.Apply(appToPromo.MessageBoxBody);
                     var messageCaption = SpinHelper.Apply(appToPromo.MessageBoxCaption);
                     var result = await System.Windows.MessageBox.ShowAsync(
-                        messagBody, messageCaption, 
+                        messageBody, messageCaption, 
                         System.Windows.MessageBoxButton.OKCancel);
 
                     // Only Cancel suppresses opening. Any other result counts as a click.

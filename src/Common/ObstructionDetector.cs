@@ -123,7 +123,7 @@ namespace GarlaZa.Common
         /// <summary>
         /// Visibility text check tagged with a specific name has to be filtered out as it may produce false outcomes.
         /// </summary>
-        private static List<UIElement> RemoveVisibilityCheckWarmingText(List<UIElement> covers)
+        private static List<UIElement> RemoveVisibilityCheckWarningText(List<UIElement> covers)
         {
             // Removal is deferred because changing covers while enumerating it would throw.
             var elementsToRemove = new List<UIElement>();
@@ -141,7 +141,7 @@ namespace GarlaZa.Common
             culpritElement = null;
             // Inset by 1 on each side so elements that only touch the edge are not hit; a 100x50
             // marker is tested as (1,1,98,48).
-            var covers = RemoveVisibilityCheckWarmingText(VisualTreeHelper.FindElementsInHostCoordinates(
+            var covers = RemoveVisibilityCheckWarningText(VisualTreeHelper.FindElementsInHostCoordinates(
                 TransformBoundsToPortrait(marker.TransformToVisual(frame)
                     .TransformBounds(new Rect(1, 1, marker.ActualWidth - 2, marker.ActualHeight - 2)), page), page)
                 .ToList());
