@@ -16,8 +16,8 @@ using Xunit;
 namespace GarlaZa.Tests
 {
     /// <summary>
-    /// The rules the jobs rest on: the server's answer, the ranking, the hour windows, the texts,
-    /// the request addresses and the stored settings.
+    /// The rules beneath the entry points: the server's answer, the ranking, the hour windows, the
+    /// texts, the request addresses and the stored settings.
     /// </summary>
     public class DataTests : Harness
     {

@@ -10,9 +10,9 @@ using Xunit;
 namespace GarlaZa.Tests
 {
     /// <summary>
-    /// One test for each job, through the library as the example joins it.
+    /// One test for each thing an app calls, through the library as the example joins it.
     /// </summary>
-    public class JobTests : Harness
+    public class EntryPointTests : Harness
     {
         [Fact]
         public void AppStartDownloadsTheSettingsThenShowsTheRunTimePopup()
